@@ -107,3 +107,11 @@ public class CameraStatusUpdateMessage
     /// </summary>
     public DateTime Timestamp { get; set; } = DateTime.UtcNow;
 }
+
+/// <summary>
+/// Message carrying one line for the diagnostics log
+/// </summary>
+public class DiagnosticsMessage
+{
+    public string Content { get; set; } = string.Empty;
+}
