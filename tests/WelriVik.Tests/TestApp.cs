@@ -26,7 +26,8 @@ namespace WelriVik.Tests
         public static void UseTemporaryHome()
         {
             var home = Path.Combine(Path.GetTempPath(), "welrivik-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
+            // Exports and recordings go to the Documents folder.
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
         }

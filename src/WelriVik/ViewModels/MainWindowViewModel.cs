@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Input;
 
 namespace WelriVik.ViewModels
 {
@@ -13,18 +14,29 @@ namespace WelriVik.ViewModels
         public MainWindowViewModel(IMessengerService messenger)
         {
             _messenger = messenger;
+            Dashboard = new CameraDashboardViewModel(messenger);
             GlobalModelMonitor = new GlobalModelMonitorViewModel(messenger);
+            Diagnostics = new DiagnosticsViewModel(messenger);
+            CameraSettings = new CameraSettingsViewModel(messenger);
+            // A user-initiated disconnect.
+            DisconnectCommand = new RelayCommand(() => _messenger.Send(new CameraDisconnectMessage()));
 
             _messenger.Subscribe<StatusLogMessage>(OnStatusLog);
         }
 
+        public CameraDashboardViewModel Dashboard { get; }
         public GlobalModelMonitorViewModel GlobalModelMonitor { get; }
+        public DiagnosticsViewModel Diagnostics { get; }
+        public CameraSettingsViewModel CameraSettings { get; }
+
+        public ICommand DisconnectCommand { get; }
 
         public string StatusLog { get => _statusLog; set => SetProperty(ref _statusLog, value); }
 
         private void OnStatusLog(StatusLogMessage msg)
         {
-            StatusLog += $"{DateTime.Now:HH:mm:ss}: {msg.Content}\n";
+            // Newest first, so the latest entry is always in view.
+            StatusLog = $"{DateTime.Now:HH:mm:ss}: {msg.Content}\n" + StatusLog;
         }
     }
 }
