@@ -110,8 +110,8 @@ namespace WelriVik.Tests
             Assert.Equal(new[] { "RTSP stream opened", "RTSP stream failed" }, Shown());
 
             diagnostics.ExportLogCommand.Execute(null);
-            Assert.True(TestApp.RunJobsUntil(() => log.Count > 0));
-            var path = log[0].Replace("Diagnostics log exported to: ", "");
+            Assert.True(TestApp.RunJobsUntil(() => log.Any(l => l.StartsWith("Diagnostics log exported to: "))));
+            var path = log.First(l => l.StartsWith("Diagnostics log exported to: ")).Replace("Diagnostics log exported to: ", "");
             Assert.Equal(diagnostics.DiagnosticsLog, File.ReadAllText(path));
 
             diagnostics.ClearLogCommand.Execute(null);
@@ -134,8 +134,7 @@ namespace WelriVik.Tests
             messenger.Subscribe<StatusLogMessage>(m => log.Add(m.Content));
 
             settings.ConnectCommand.Execute(null);
-            Assert.True(TestApp.RunJobsUntil(() => log.Count > 0));
-            Assert.Equal("Enter a camera address to connect", log[0]);
+            Assert.True(TestApp.RunJobsUntil(() => log.Contains("Enter a camera address to connect")));
             Assert.Empty(selected);
 
             settings.Address = " 127.0.0.7 ";
@@ -150,6 +149,7 @@ namespace WelriVik.Tests
             var camera = Assert.Single(selected);
             Assert.Equal(("127.0.0.7", 8080, "operator", "pw", "None", 5, "127.0.0.7"),
                 (camera.Address, camera.Port, camera.Username, camera.Password, camera.PreferredAuthMethod, camera.TimeoutSeconds, camera.DeviceName));
+            TestApp.Disconnect(messenger);
         }
     }
 }

@@ -43,6 +43,7 @@ namespace WelriVik.Tests
             finally
             {
                 camera.Stop();
+                TestApp.Disconnect(new MessengerService());
             }
         }
 
@@ -62,6 +63,7 @@ namespace WelriVik.Tests
             finally
             {
                 camera.Stop();
+                TestApp.Disconnect(new MessengerService());
             }
         }
     }

@@ -52,5 +52,15 @@ namespace WelriVik.Tests
         /// test that counts deliveries starts after one.
         /// </summary>
         public static void Pause() => RunJobsUntil(() => false, 1100);
+
+        /// <summary>
+        /// Every view model of every test hears a selection; a disconnect afterwards stops the
+        /// dashboards' status-log updates, which would otherwise keep the log's rate limit busy.
+        /// </summary>
+        public static void Disconnect(IMessengerService messenger)
+        {
+            messenger.Send(new CameraDisconnectMessage());
+            RunJobsUntil(() => false, 100);
+        }
     }
 }
