@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
@@ -47,6 +48,21 @@ namespace WINKOnvif.Core
         public OnvifClient(IMessengerService messenger)
         {
             _messenger = messenger;
+        }
+
+        /// <summary>
+        /// The device service of the camera at that host and port.
+        /// </summary>
+        public static string DeviceServiceAddress(string host, int port) => $"http://{host}:{port}/onvif/device_service";
+
+        /// <summary>
+        /// GetDeviceInformation's fields (Manufacturer, Model, FirmwareVersion, SerialNumber,
+        /// HardwareId) by name.
+        /// </summary>
+        public async Task<Dictionary<string, string>> GetDeviceInformationAsync(string deviceAddress, string? username, string? password, int timeoutSeconds)
+        {
+            var response = await SendAsync(deviceAddress, new XElement(Device + "GetDeviceInformation"), username, password, timeoutSeconds);
+            return response.Elements().ToDictionary(e => e.Name.LocalName, e => e.Value);
         }
 
         /// <summary>

@@ -16,7 +16,6 @@ namespace WelriVik.ViewModels
     /// </summary>
     public class GlobalModelMonitorViewModel : ViewModelBase
     {
-        private readonly IMessengerService _messenger;
         private readonly OnvifClient _onvif;
         /// <summary>
         /// The camera that RefreshCommand loads again; null until one is selected.
@@ -37,12 +36,11 @@ namespace WelriVik.ViewModels
 
         public GlobalModelMonitorViewModel(IMessengerService messenger)
         {
-            _messenger = messenger;
             _onvif = new OnvifClient(messenger);
             RefreshCommand = new RelayCommand(() => _ = LoadAsync());
 
-            _messenger.Subscribe<CameraSelectedMessage>(OnCameraSelected);
-            _messenger.Subscribe<CameraDisconnectMessage>(OnCameraDisconnect);
+            messenger.Subscribe<CameraSelectedMessage>(OnCameraSelected);
+            messenger.Subscribe<CameraDisconnectMessage>(OnCameraDisconnect);
         }
 
         public string CameraName { get => _cameraName; set => SetProperty(ref _cameraName, value); }
@@ -100,11 +98,8 @@ namespace WelriVik.ViewModels
 
             try
             {
-                var deviceAddress = $"http://{camera.Address}:{camera.Port}/onvif/device_service";
-                var deviceResponse = await _onvif.SendAsync(deviceAddress,
-                    new XElement(OnvifClient.Device + "GetDeviceInformation"),
-                    camera.Username, camera.Password, camera.TimeoutSeconds);
-                var device = deviceResponse.Elements().ToDictionary(e => e.Name.LocalName, e => e.Value);
+                var deviceAddress = OnvifClient.DeviceServiceAddress(camera.Address, camera.Port);
+                var device = await _onvif.GetDeviceInformationAsync(deviceAddress, camera.Username, camera.Password, camera.TimeoutSeconds);
 
                 var capabilitiesResponse = await _onvif.SendAsync(deviceAddress,
                     new XElement(OnvifClient.Device + "GetCapabilities", new XElement(OnvifClient.Device + "Category", "All")),

@@ -10,7 +10,6 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using System.Xml.Linq;
 using WelriVik.Services;
 using WINKOnvif.Core;
 
@@ -135,14 +134,13 @@ namespace WelriVik.ViewModels
         /// </summary>
         private async Task<DiscoveredCameraInfo?> ProbeAsync(string host, int port, List<UserCredential> users)
         {
-            var address = $"http://{host}:{port}/onvif/device_service";
+            var address = OnvifClient.DeviceServiceAddress(host, port);
             foreach (var credential in users.Prepend(new UserCredential()))
             {
                 try
                 {
-                    var info = await _onvif.SendAsync(address, new XElement(OnvifClient.Device + "GetDeviceInformation"),
-                        credential.Username, credential.Password, RequestTimeoutSeconds);
-                    string Field(string name) => info.Elements().FirstOrDefault(e => e.Name.LocalName == name)?.Value ?? "";
+                    var info = await _onvif.GetDeviceInformationAsync(address, credential.Username, credential.Password, RequestTimeoutSeconds);
+                    string Field(string name) => info.GetValueOrDefault(name, "");
                     return new DiscoveredCameraInfo(camera => SelectCamera(camera, port))
                     {
                         Name = $"{Field("Manufacturer")} {Field("Model")}",
