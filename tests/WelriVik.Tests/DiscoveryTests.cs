@@ -60,6 +60,7 @@ namespace WelriVik.Tests
                     (message.Address, message.Port, message.DeviceName, message.Hardware, message.Username, message.Password, message.PreferredAuthMethod));
                 Assert.Equal(new[] { false, true, false }, main.DiscoveredCameras.Select(c => c.IsConnected));
                 TestApp.Disconnect(messenger);
+                Assert.DoesNotContain(main.DiscoveredCameras, c => c.IsConnected);
             }
             finally
             {

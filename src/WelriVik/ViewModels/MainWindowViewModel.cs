@@ -44,6 +44,7 @@ namespace WelriVik.ViewModels
             DisconnectCommand = new RelayCommand(() => _messenger.Send(new CameraDisconnectMessage()));
 
             _messenger.Subscribe<StatusLogMessage>(OnStatusLog);
+            _messenger.Subscribe<CameraDisconnectMessage>(OnCameraDisconnect);
         }
 
         public CameraDashboardViewModel Dashboard { get; }
@@ -61,6 +62,15 @@ namespace WelriVik.ViewModels
         {
             // Newest first, so the latest entry is always in view.
             StatusLog = $"{DateTime.Now:HH:mm:ss}: {msg.Content}\n" + StatusLog;
+        }
+
+        private void OnCameraDisconnect(CameraDisconnectMessage msg)
+        {
+            // No camera is connected any more, so none stays marked.
+            foreach (var camera in DiscoveredCameras)
+            {
+                camera.IsConnected = false;
+            }
         }
 
         /// <summary>
