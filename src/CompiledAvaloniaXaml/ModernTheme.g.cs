@@ -137,7 +137,7 @@ namespace CompiledAvaloniaXaml
                     new Setter(Layoutable.HeightProperty, 32d),
                     new Setter(Layoutable.MinWidthProperty, 64d),
                     new Setter(TemplatedControl.PaddingProperty, new Thickness(7, 4, 7, 4)),
-                    new Setter(TemplatedControl.FontSizeProperty, 12d)
+                    new Setter(TemplatedControl.FontSizeProperty, 10d)
                 }
             });
 
@@ -308,7 +308,7 @@ namespace CompiledAvaloniaXaml
                     new Setter(Border.BorderThicknessProperty, new Thickness(1)),
                     new Setter(Border.CornerRadiusProperty, new CornerRadius(8)),
                     new Setter(Decorator.PaddingProperty, new Thickness(10)),
-                    new Setter(Border.BoxShadowProperty, BoxShadows.Parse("0 2 8 0 #00000015"))
+                    new Setter(Border.BoxShadowProperty, BoxShadows.Parse("0 2 8 0 #15000000"))
                 }
             });
 
@@ -316,7 +316,7 @@ namespace CompiledAvaloniaXaml
             {
                 Setters =
                 {
-                    new Setter(Border.BoxShadowProperty, BoxShadows.Parse("0 4 16 0 #00000025")),
+                    new Setter(Border.BoxShadowProperty, BoxShadows.Parse("0 4 16 0 #25000000")),
                     new Setter(Animatable.TransitionsProperty, new Transitions
                     {
                         new BoxShadowsTransition { Property = Border.BoxShadowProperty, Duration = TimeSpan.FromMilliseconds(300) }

@@ -108,6 +108,8 @@ namespace WelriVik.Tests
             diagnostics.ShowSoapRequests = diagnostics.ShowSoapResponses = diagnostics.ShowStreamingLogs = diagnostics.ShowErrors = true;
             diagnostics.SearchText = "rtsp";
             Assert.Equal(new[] { "RTSP stream opened", "RTSP stream failed" }, Shown());
+            diagnostics.SearchText = "";
+            Assert.Equal(4, Shown().Length);
 
             diagnostics.ExportLogCommand.Execute(null);
             Assert.True(TestApp.RunJobsUntil(() => log.Any(l => l.StartsWith("Diagnostics log exported to: "))));

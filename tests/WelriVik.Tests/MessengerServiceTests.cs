@@ -13,6 +13,7 @@ namespace WelriVik.Tests
         private class FromWorker { }
         private class Repeated { }
         private class Burst { }
+        private class Steady { }
 
         [AvaloniaFact]
         public void Send_FromAWorkerThread_DeliversOnTheUiThread()
@@ -57,6 +58,22 @@ namespace WelriVik.Tests
             TestApp.RunJobsUntil(() => false, 200);
 
             Assert.Equal(9, count);
+        }
+
+        [AvaloniaFact]
+        public void Send_SteadilyUnderTenASecond_DeliversEveryMessage()
+        {
+            var messenger = new MessengerService();
+            var count = 0;
+            messenger.Subscribe<Steady>(_ => count++);
+
+            for (int i = 0; i < 11; i++)
+            {
+                messenger.Send(new Steady());
+                TestApp.RunJobsUntil(() => false, 120);
+            }
+
+            Assert.Equal(11, count);
         }
     }
 }

@@ -48,8 +48,8 @@ namespace WelriVik.Tests
         }
 
         /// <summary>
-        /// The messenger drops the tenth message of one type sent without a second's pause, so a
-        /// test that counts deliveries starts after one.
+        /// The messenger drops the tenth message of one type within one second, so a test that
+        /// counts deliveries starts after a second's pause.
         /// </summary>
         public static void Pause() => RunJobsUntil(() => false, 1100);
 

@@ -16,6 +16,10 @@ namespace WelriVik.Tests
 
             Assert.NotNull(player);
             Assert.Contains("admin:p%40ss@", player.Media!.Mrl);
+
+            // rtsp has no default port that the address could fill in.
+            using var stream = VlcService.Instance.CreateMediaPlayer("rtsp://127.0.0.1/stream", "admin", "secret");
+            Assert.Equal("rtsp://admin:secret@127.0.0.1/stream", stream!.Media!.Mrl);
         }
 
         [Fact]

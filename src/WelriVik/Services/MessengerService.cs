@@ -96,6 +96,9 @@ public class MessengerService : IMessengerService
             if ((now - lastTime).TotalSeconds > 1)
             {
                 _messageRateLimiter[messageType] = 1;
+                // The window starts again here, not at every send, so a steady stream is counted
+                // per second.
+                _lastMessageTime[messageType] = now;
             }
             else
             {
@@ -111,7 +114,6 @@ public class MessengerService : IMessengerService
                 }
             }
 
-            _lastMessageTime[messageType] = now;
             var messageCount = Interlocked.Increment(ref _messageCount);
             if (messageCount % 100 == 0 && EnableDebugLogging)
             {

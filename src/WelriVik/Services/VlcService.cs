@@ -115,7 +115,7 @@ namespace WelriVik.Services
                     // Escaping keeps a ':' or '@' in the login from being read as the
                     // user/password separator or the host start; "p@ss" becomes "p%40ss".
                     string userInfo = Uri.EscapeDataString(username) + ":" + Uri.EscapeDataString(password);
-                    authenticatedUri = $"{uri.Scheme}://{userInfo}@{uri.Host}:{uri.Port}{uri.PathAndQuery}";
+                    authenticatedUri = $"{uri.Scheme}://{userInfo}@{uri.Authority}{uri.PathAndQuery}";
                 }
                 
                 var media = new Media(LibVLC, authenticatedUri, FromType.FromLocation);

@@ -134,6 +134,8 @@ namespace WelriVik.ViewModels
 
         private static readonly Random _random = new();
         private static readonly object _randomLock = new();
+        // A loop tick and a disconnect take turns, so a tick can't write figures after the reset.
+        private readonly System.Threading.Lock _statsLock = new();
 
         private void OnCameraSelected(CameraSelectedMessage msg)
         {
@@ -167,6 +169,7 @@ namespace WelriVik.ViewModels
                 // This loop never exits. It keeps waking every 3 seconds for the object's whole
                 // lifetime, and does nothing while disconnected.
                 await Task.Delay(3000); // Update every 3 seconds
+                using var tick = _statsLock.EnterScope();
                 
                 if (IsConnected)
                 {
@@ -227,6 +230,7 @@ namespace WelriVik.ViewModels
 
         private void OnCameraDisconnect(CameraDisconnectMessage message)
         {
+            using var reset = _statsLock.EnterScope();
             CameraName = "No Camera Selected";
             CameraAddress = "";
             IsConnected = false;

@@ -57,11 +57,8 @@ namespace WelriVik.ViewModels
             {
                 if (SetProperty(ref _searchText, value))
                 {
-                    // Apply filter immediately (real-time filtering)
-                    if (!string.IsNullOrEmpty(value))
-                    {
-                        FilterLogs();
-                    }
+                    // Apply filter immediately (real-time filtering), also when the box is cleared
+                    FilterLogs();
                 }
             }
         }
