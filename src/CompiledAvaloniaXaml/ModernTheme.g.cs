@@ -21,48 +21,48 @@ namespace CompiledAvaloniaXaml
             object? Resource(string key) => styles.TryGetResource(key, null, out var value) ? value : null;
 
             var resources = styles.Resources;
-            resources.Add("PrimaryColor", Color.FromUInt32(4284704497u));
-            resources.Add("PrimaryDarkColor", Color.FromUInt32(4283385573u));
-            resources.Add("PrimaryLightColor", Color.FromUInt32(4286680312u));
-            resources.Add("AccentColor", Color.FromUInt32(4294286859u));
-            resources.Add("AccentDarkColor", Color.FromUInt32(4292441862u));
-            resources.Add("AccentLightColor", Color.FromUInt32(4294759245u));
-            resources.Add("BackgroundColor", Color.FromUInt32(4279176980u));
-            resources.Add("SurfaceColor", Color.FromUInt32(4279900706u));
-            resources.Add("SurfaceLightColor", Color.FromUInt32(4280558640u));
-            resources.Add("SurfaceDarkColor", Color.FromUInt32(4279374360u));
-            resources.Add("BorderColor", Color.FromUInt32(4280953402u));
+            resources.Add("PrimaryColor", Color.FromUInt32(0xFF6366F1));
+            resources.Add("PrimaryDarkColor", Color.FromUInt32(0xFF4F46E5));
+            resources.Add("PrimaryLightColor", Color.FromUInt32(0xFF818CF8));
+            resources.Add("AccentColor", Color.FromUInt32(0xFFF59E0B));
+            resources.Add("AccentDarkColor", Color.FromUInt32(0xFFD97706));
+            resources.Add("AccentLightColor", Color.FromUInt32(0xFFFCD34D));
+            resources.Add("BackgroundColor", Color.FromUInt32(0xFF0F0F14));
+            resources.Add("SurfaceColor", Color.FromUInt32(0xFF1A1A22));
+            resources.Add("SurfaceLightColor", Color.FromUInt32(0xFF242430));
+            resources.Add("SurfaceDarkColor", Color.FromUInt32(0xFF121218));
+            resources.Add("BorderColor", Color.FromUInt32(0xFF2A2A3A));
             resources.Add("TextPrimaryColor", Color.FromUInt32(uint.MaxValue));
-            resources.Add("TextSecondaryColor", Color.FromUInt32(4288782762u));
-            resources.Add("TextMutedColor", Color.FromUInt32(4285624698u));
-            resources.Add("TextTertiaryColor", Color.FromUInt32(4283585115u));
-            resources.Add("SuccessColor", Color.FromUInt32(4279286145u));
-            resources.Add("WarningColor", Color.FromUInt32(4294286859u));
-            resources.Add("ErrorColor", Color.FromUInt32(4293870660u));
-            resources.Add("InfoColor", Color.FromUInt32(4282090230u));
+            resources.Add("TextSecondaryColor", Color.FromUInt32(0xFFA1A1AA));
+            resources.Add("TextMutedColor", Color.FromUInt32(0xFF71717A));
+            resources.Add("TextTertiaryColor", Color.FromUInt32(0xFF52525B));
+            resources.Add("SuccessColor", Color.FromUInt32(0xFF10B981));
+            resources.Add("WarningColor", Color.FromUInt32(0xFFF59E0B));
+            resources.Add("ErrorColor", Color.FromUInt32(0xFFEF4444));
+            resources.Add("InfoColor", Color.FromUInt32(0xFF3B82F6));
 
             var dictionary = (ResourceDictionary)resources;
-            dictionary.AddDeferred("PrimaryBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4284704497u)));
-            dictionary.AddDeferred("PrimaryDarkBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4283385573u)));
-            dictionary.AddDeferred("PrimaryLightBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4286680312u)));
-            dictionary.AddDeferred("AccentBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4294286859u)));
-            dictionary.AddDeferred("AccentDarkBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4292441862u)));
-            dictionary.AddDeferred("AccentLightBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4294759245u)));
-            dictionary.AddDeferred("BackgroundBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4279176980u)));
-            dictionary.AddDeferred("SurfaceBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4279900706u)));
-            dictionary.AddDeferred("SurfaceLightBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4280558640u)));
-            dictionary.AddDeferred("SurfaceDarkBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4279374360u)));
-            dictionary.AddDeferred("BorderBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4280953402u)));
+            dictionary.AddDeferred("PrimaryBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF6366F1)));
+            dictionary.AddDeferred("PrimaryDarkBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF4F46E5)));
+            dictionary.AddDeferred("PrimaryLightBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF818CF8)));
+            dictionary.AddDeferred("AccentBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFFF59E0B)));
+            dictionary.AddDeferred("AccentDarkBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFFD97706)));
+            dictionary.AddDeferred("AccentLightBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFFFCD34D)));
+            dictionary.AddDeferred("BackgroundBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF0F0F14)));
+            dictionary.AddDeferred("SurfaceBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF1A1A22)));
+            dictionary.AddDeferred("SurfaceLightBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF242430)));
+            dictionary.AddDeferred("SurfaceDarkBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF121218)));
+            dictionary.AddDeferred("BorderBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF2A2A3A)));
             dictionary.AddDeferred("TextPrimaryBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(uint.MaxValue)));
-            dictionary.AddDeferred("TextSecondaryBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4288782762u)));
-            dictionary.AddDeferred("TextMutedBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4285624698u)));
-            dictionary.AddDeferred("TextTertiaryBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(4283585115u)));
+            dictionary.AddDeferred("TextSecondaryBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFFA1A1AA)));
+            dictionary.AddDeferred("TextMutedBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF71717A)));
+            dictionary.AddDeferred("TextTertiaryBrush", _ => new ImmutableSolidColorBrush(Color.FromUInt32(0xFF52525B)));
             dictionary.AddDeferred("PrimaryGradientBrush", _ => new LinearGradientBrush
             {
                 GradientStops =
                 {
-                    new GradientStop(Color.FromUInt32(4284704497u), 0),
-                    new GradientStop(Color.FromUInt32(4283385573u), 1)
+                    new GradientStop(Color.FromUInt32(0xFF6366F1), 0),
+                    new GradientStop(Color.FromUInt32(0xFF4F46E5), 1)
                 },
                 StartPoint = new RelativePoint(0, 0, RelativeUnit.Relative),
                 EndPoint = new RelativePoint(1, 1, RelativeUnit.Relative)
@@ -71,8 +71,8 @@ namespace CompiledAvaloniaXaml
             {
                 GradientStops =
                 {
-                    new GradientStop(Color.FromUInt32(4279900706u), 0),
-                    new GradientStop(Color.FromUInt32(4279109428u), 1)
+                    new GradientStop(Color.FromUInt32(0xFF1A1A22), 0),
+                    new GradientStop(Color.FromUInt32(0xFF0E0734), 1)
                 },
                 StartPoint = new RelativePoint(0, 0, RelativeUnit.Relative),
                 EndPoint = new RelativePoint(0, 1, RelativeUnit.Relative)
@@ -189,7 +189,7 @@ namespace CompiledAvaloniaXaml
             {
                 Setters =
                 {
-                    new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(4282006090u))
+                    new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(0xFF3A3A4A))
                 }
             });
 
@@ -197,7 +197,7 @@ namespace CompiledAvaloniaXaml
             {
                 Setters =
                 {
-                    new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(16777215u)),
+                    new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFF)),
                     new Setter(TemplatedControl.ForegroundProperty, Resource("PrimaryBrush")),
                     new Setter(TemplatedControl.BorderBrushProperty, Resource("BorderBrush")),
                     new Setter(TemplatedControl.BorderThicknessProperty, new Thickness(1))
