@@ -21,7 +21,7 @@ namespace WelriVik.ViewModels
         private string _firmware = "";
         private string _number = "";
         private string _command = "";
-        private string _statusmessage = "";
+        private string _statusMessage = "";
         private string _name = "";
         private string _address = "";
         private string _hardware = "";
@@ -46,7 +46,7 @@ namespace WelriVik.ViewModels
 
         public string Command { get => _command; set => SetProperty(ref _command, value); }
 
-        public string StatusMessage { get => _statusmessage; set => SetProperty(ref _statusmessage, value); }
+        public string StatusMessage { get => _statusMessage; set => SetProperty(ref _statusMessage, value); }
 
         public string Name { get => _name; set => SetProperty(ref _name, value); }
         public string Address { get => _address; set => SetProperty(ref _address, value); }
