@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using Avalonia.Threading;
-using WelriVik.Services;
 
 namespace WelriVik.Services;
 
